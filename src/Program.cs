@@ -84,6 +84,7 @@ namespace SeedCsCui
                             {
                                 string buf = "[error] input file not exist";
                                 Console.WriteLine(buf);
+                                Environment.ExitCode = 1;
                                 return;
                             }
 
@@ -93,6 +94,7 @@ namespace SeedCsCui
                             {
                                 string buf = "[error] path for output file not exist";
                                 Console.WriteLine(buf);
+                                Environment.ExitCode = 1;
                                 return;
                             }
                         }
@@ -191,9 +193,11 @@ namespace SeedCsCui
                     #endregion
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 Console.WriteLine("<unknown exception occurred>");
+                Console.Error.WriteLine(ex.Message);
+                Environment.ExitCode = 1;
             }
         }
 

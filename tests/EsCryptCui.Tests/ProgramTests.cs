@@ -12,8 +12,10 @@ namespace EsCryptCui.Tests
     {
         private const string Hangul = "1234567  한글도 잘 되나? 89101112";
 
+        private static string Run(params string[] args) => Run(out _, args);
+
         // Runs the built program the way a user does and returns what it prints.
-        private static string Run(params string[] args)
+        private static string Run(out int exitCode, params string[] args)
         {
             ProcessStartInfo psi = new ProcessStartInfo("dotnet")
             {
@@ -27,6 +29,7 @@ namespace EsCryptCui.Tests
             using Process process = Process.Start(psi)!;
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
+            exitCode = process.ExitCode;
             return output.TrimEnd();
         }
 
@@ -68,19 +71,22 @@ namespace EsCryptCui.Tests
         }
 
         [Fact]
-        public void ErrorPaths_PrintTheirMessages()
+        public void ErrorPaths_PrintTheirMessagesAndExitWithFailure()
         {
             string dir = TempDir();
             string input = Path.Combine(dir, "in.bin"), output = Path.Combine(dir, "out.bin");
             File.WriteAllText(input, "data");
 
-            Assert.Equal("[error] input file not exist", Run("ef", "key", Path.Combine(dir, "none.bin"), output));
-            Assert.Equal("[error] path for output file not exist", Run("df", "key", input, Path.Combine(dir, "none", "out.bin")));
+            Assert.Equal("[error] input file not exist", Run(out int exitCode, "ef", "key", Path.Combine(dir, "none.bin"), output));
+            Assert.Equal(1, exitCode);
+            Assert.Equal("[error] path for output file not exist", Run(out exitCode, "df", "key", input, Path.Combine(dir, "none", "out.bin")));
+            Assert.Equal(1, exitCode);
             Assert.Equal("", Run("ef", "", input, output));
             Assert.False(File.Exists(output));
 
             string enc = Run("e", "right key", Hangul);
-            Assert.Equal("<unknown exception occurred>", Run("d", "wrong key", enc));
+            Assert.Equal("<unknown exception occurred>", Run(out exitCode, "d", "wrong key", enc));
+            Assert.Equal(1, exitCode);
             Assert.Equal("<unknown exception occurred>", Run("d", "right key", "not base64!"));
         }
 
