@@ -82,8 +82,7 @@ namespace SeedCsCui
                             // check file validation
                             if (!File.Exists(strInputFilePath))
                             {
-                                string buf = "[error] input file not exist";
-                                Console.WriteLine(buf);
+                                Console.WriteLine("[error] input file not exist");
                                 Environment.ExitCode = 1;
                                 return;
                             }
@@ -92,8 +91,7 @@ namespace SeedCsCui
                             string strOutputDir = Path.GetDirectoryName(strOutputFilePath);
                             if (!string.IsNullOrEmpty(strOutputDir) && !Directory.Exists(strOutputDir))
                             {
-                                string buf = "[error] path for output file not exist";
-                                Console.WriteLine(buf);
+                                Console.WriteLine("[error] path for output file not exist");
                                 Environment.ExitCode = 1;
                                 return;
                             }
@@ -107,16 +105,13 @@ namespace SeedCsCui
 
                 // strKey is always assigned here: every switch branch that reaches this point sets
                 // it, and the default branch returns.
-                string result;
                 if (strOpt == "e")
                 {
-                    result = Encrypt(strContent, strKey);
-                    Console.WriteLine(result);
+                    Console.WriteLine(Encrypt(strContent, strKey));
                 }
                 else if (strOpt == "d")
                 {
-                    result = Decrypt(strContent, strKey);
-                    Console.WriteLine(result);
+                    Console.WriteLine(Decrypt(strContent, strKey));
                 }
                 else if (strOpt == "ef")
                 {
@@ -151,8 +146,7 @@ namespace SeedCsCui
                         bw.Close();
                         fs.Close();
 
-                        string strmsg = "encryption succeeded";
-                        Console.WriteLine(strmsg);
+                        Console.WriteLine("encryption succeeded");
                     }
                     catch (Exception)
                     {
@@ -183,8 +177,7 @@ namespace SeedCsCui
                         bw.Close();
                         fs.Close();
 
-                        string strmsg = "decryption succeeded";
-                        Console.WriteLine(strmsg);
+                        Console.WriteLine("decryption succeeded");
                     }
                     catch (Exception)
                     {
@@ -208,16 +201,12 @@ namespace SeedCsCui
         /// </summary>
         private static string Encrypt(string strContent, string strKey)
         {
-            string result = SEED.Encrypt(strContent, strKey);
-
-            return result;
+            return SEED.Encrypt(strContent, strKey);
         }
 
         private static string Decrypt(string strContent, string strKey)
         {
-            string result = SEED.Decrypt(strContent, strKey);
-
-            return result;
+            return SEED.Decrypt(strContent, strKey);
         }
 
         /// <summary>
